@@ -1,0 +1,55 @@
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace scrollNew
+{
+	public class ScrollLabel : Control
+	{
+		//-----------------------------------------------------------------
+		public ScrollLabel(string FullText , int x , int y)
+		{	
+			Location = new Point(x,y);
+			this.BackColor = Color.Gray;
+			labRef = new System.Windows.Forms.Label();
+			this.FullText = FullText;
+			labRef.Location = new System.Drawing.Point(0, 0);
+			labRef.Width = 200;
+			labRef.Height = 17;
+			labRef.ForeColor = Color.White;
+			Controls.Add(labRef);
+			labRef.BringToFront();
+		}
+
+		public string FullText
+		{
+			get
+			{
+				return fullText;
+			}
+			set
+			{
+				fullText = value;
+				labRef.Text=value;
+			}
+		}
+		//-----------------------------------------------------------------
+		public bool CheckRegion(MouseEventArgs e)
+		{
+			if(labRef.Location.X <= e.X+labRef.Location.X)			
+				if(labRef.Location.X+labRef.Width >= e.X+labRef.Location.X)
+					if(labRef.Location.Y <= e.Y+labRef.Location.Y)
+						if(labRef.Location.Y+labRef.Height >= e.Y+labRef.Location.Y)
+							return true;	
+
+			return false;
+		}
+
+		//-----------------------------------------------------------------
+		private Point pointDown;
+		private Point pointUp;
+		private string fullText;
+		public System.Windows.Forms.Label labRef;
+
+	}
+
+}
