@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.Data.SqlServerCe;
 using Calc;
 using CustomListView;
-using OpenNETCF.WindowsCE;
 using scrollNew;
 using System.Reflection;
 using System.IO;

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Data;
 using System.Data.SqlServerCe;
-using OpenNETCF.WindowsCE;
 using CalcMeasures;
 using CustomListView; 
 

@@ -210,7 +210,7 @@ namespace CalcMeasures
 
 		private void menuAbout_Click(object sender, System.EventArgs e)
 		{
-			string pathCode = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+			string pathCode = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 			string tempPath = Path.GetDirectoryName(pathCode);
 			Languages lang = new Languages(tempPath + "\\Languages\\");
 			string lngName;
@@ -236,7 +236,7 @@ namespace CalcMeasures
 
 		private void menuHowTo_Click(object sender, System.EventArgs e)
 		{
-			string pathCode = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+			string pathCode = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 			string tempPath = Path.GetDirectoryName(pathCode);
 			Languages lang = new Languages(tempPath + "\\Languages\\");
 			string lngName;

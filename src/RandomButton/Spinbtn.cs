@@ -4,7 +4,7 @@ using System.IO;
 using System.Windows.Forms;
 using Microsoft.WindowsCE.Forms;
 using System.Reflection;
-using IFD_ImageButton;
+using ZENNODOR_ImageButton;
 
 namespace CalcMeasures {
     /// <summary>

@@ -9,7 +9,7 @@ using System.Reflection;
 
 namespace reg_test
 {
-	public class register : System.Windows.Forms.Form
+	public class zennodor_reg : System.Windows.Forms.Form
 	{
 		private System.Windows.Forms.Label labKey;
 		private System.Windows.Forms.TextBox txtKey;
@@ -33,7 +33,7 @@ namespace reg_test
         private string helpMess = "For any problems concerning this software please write to: ";
         private string rbMess = "Choose which Software you wish to register.";
 
-		public register(string progName, string progCode, string bundleCode)
+		public zennodor_reg(string progName, string progCode, string bundleCode)
 		{
 			//
 			// Required for Windows Form Designer support
@@ -47,6 +47,14 @@ namespace reg_test
 			this.progName = progName;
             this.progCode = progCode;
 
+		}
+
+		/// <summary>
+		/// Show the registration dialog
+		/// </summary>
+		public void progResgister()
+		{
+			this.ShowDialog();
 		}
 
 		/// <summary>
@@ -235,7 +243,7 @@ namespace reg_test
 
         private void ChangeLanguage()
         {
-            string tempPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+            string tempPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             tempPath = Path.GetDirectoryName(tempPath);
             string path = tempPath + "\\Languages\\";
             string prefix = "REG-2-";

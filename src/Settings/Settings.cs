@@ -30,7 +30,7 @@ namespace CalcMeasures
 			InitializeComponent();
 			ChangeLanguage();
 			InitListView();
-			string tempPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+			string tempPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 			DBCE = new DBCal("Data Source = " + tempPath + @"\measures.sdf");
 		}
 
@@ -76,7 +76,7 @@ namespace CalcMeasures
 			size.Add(160);
 			size.Add(78);
 			size.Add(0);
-			string tempPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+			string tempPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 			string DBLoc = "Data Source = " + tempPath + @"\measures.sdf";
 			custLV.Fill(DBLoc, "select cmeasure_name, cmeasure_code, iview from measures_details where  itopic = " + m_iTopic.ToString(), details, size);
 		}
@@ -105,7 +105,7 @@ namespace CalcMeasures
 		//----------------------------------------------------
 		private void ChangeLanguage()
 		{
-			string tempPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+			string tempPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 			tempPath = Path.GetDirectoryName(tempPath);
 			string path = tempPath + "\\Languages\\";
 

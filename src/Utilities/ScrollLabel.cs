@@ -15,6 +15,7 @@ namespace scrollNew
 			labRef.Location = new System.Drawing.Point(0, 0);
 			labRef.Width = 200;
 			labRef.Height = 17;
+			Size = labRef.Size;
 			labRef.ForeColor = Color.White;
 			Controls.Add(labRef);
 			labRef.BringToFront();

@@ -7,7 +7,7 @@ using System.Reflection;
 using System.IO;
 using System.Data.SqlServerCe;
 using Calc;
-using IFD_ImageButton;
+using IFD_ImageButton = ZENNODOR_ImageButton;
 
 namespace CalcMeasures 
 {
@@ -101,7 +101,7 @@ namespace CalcMeasures
 			
 			ChangeLanguage();
 
-			String dbpath =  Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+			String dbpath =  Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 			DBCE = new DBCal("Data Source = " + dbpath + "\\measures.sdf");
 
 			dbceconn = new SqlCeConnection("Data Source = " + dbpath + "\\measures.sdf");
@@ -128,7 +128,7 @@ namespace CalcMeasures
 		{
 			InitializeComponent();			
 			
-			String dbpath =  Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+			String dbpath =  Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 			DBCE = new DBCal("Data Source = " + dbpath + "\\measures.sdf");
 
             dbceconn = new SqlCeConnection("Data Source = " + dbpath + "\\measures.sdf");
@@ -1283,7 +1283,7 @@ namespace CalcMeasures
 		/// </summary>
 		private void ChangeLanguage()
 		{
-			string path = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase);
+			string path = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
 
 			path = System.IO.Path.GetDirectoryName(path);
 			string LANGUAGEPATH = path + "\\Languages\\";

@@ -8,7 +8,6 @@ using ZENNODOR_ImageButton;
 using System.IO;
 using System.Reflection;
 using OpenNETCF;
-using OpenNETCF.Win32;
 using reg_test;
 
 namespace CalcMeasures
@@ -131,7 +130,7 @@ namespace CalcMeasures
         {
             InitializeComponent();
             contextMenu1 = new ContextMenu();
-            string appPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+            string appPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             appPath = appPath.Replace("\\CalcMeasures", "");
             LocationLangDLL = appPath + "\\Languages\\";
             Init();
@@ -415,7 +414,7 @@ namespace CalcMeasures
         /// </summary>
         private void Init()
         {
-            string appPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase); 
+            string appPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location); 
 
             DBCE = new Calc.DBCal("Data Source = " 
                 + appPath
@@ -471,7 +470,7 @@ namespace CalcMeasures
                 InitContextMenu();
                 RefreshFields(iTopic_id);
             }
-            int DetailCount = DBCE.GetCountFromTable("measures_details", "itopic = " + iTopic_id.ToString() + "AND iview = 1");
+            int DetailCount = DBCE.GetCountFromTable("measures_details", "itopic = " + iTopic_id.ToString() + " AND iview = 1");
             if (DetailCount >= 0)
             {
 
@@ -1055,7 +1054,7 @@ namespace CalcMeasures
         /// </summary>
         private void ChangeLanguage()
         {
-            string appPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+            string appPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             appPath = Path.GetDirectoryName(appPath);
 
             LocationLangDLL = appPath + "\\Languages\\";
@@ -1134,7 +1133,7 @@ namespace CalcMeasures
         private void miHelp_Click(object sender, EventArgs e)
         {
             string strLangHelpFolder;
-            string appPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+            string appPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             string parentPath = Path.GetDirectoryName(appPath);
 
             Languages measuresLang = new Languages(parentPath + "\\Languages\\");
@@ -1173,7 +1172,7 @@ namespace CalcMeasures
         private void miAbout_Click(object sender, EventArgs e)
         {
             string strLangHelpFolder;
-            string appPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+            string appPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             string parentPath = Path.GetDirectoryName(appPath);
 
             Languages measuresLang = new Languages(parentPath + "\\Languages\\");

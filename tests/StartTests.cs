@@ -1,0 +1,28 @@
+using System.Collections.Generic;
+using System.Windows.Forms;
+using CalcMeasures;
+using Xunit;
+
+namespace CalcMeasuresTests
+{
+	public class StartTests
+	{
+		[Fact]
+		public void StartShowsRegistrationThenFirstCategoryWithItsRows()
+		{
+			Ui.ResetDatabase();
+			CalcMeasures.CalcMeasures form = new CalcMeasures.CalcMeasures();
+			List<string> dialogs = Ui.Modal(delegate { form.Show(); });
+
+			Assert.Equal(new[] { "Registration Form: " }, dialogs);
+			Assert.Equal("Area", form.cbTopics.Text);
+			Detail[] rows = Ui.Get<Detail[]>(form, "arrDetails");
+			Assert.Equal(8, rows.Length);
+			Assert.Equal("m2", rows[0].sCode);
+			Assert.True(form.Controls.Contains(rows[0]));
+			Assert.NotNull(Ui.Get<KBD>(form, "kbd").Parent);
+			Assert.Equal(2, Ui.Get<Spinbtn>(form, "spnbtn").GetValue());
+			form.Dispose();
+		}
+	}
+}

@@ -1,0 +1,87 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+
+namespace CalcMeasuresTests
+{
+	/// <summary>
+	/// Drives the program's forms in a test: a fresh database, private members, modal dialogs answered and closed.
+	/// </summary>
+	public static class Ui
+	{
+		public static readonly string Dir = Path.GetDirectoryName(typeof(CalcMeasures.CalcMeasures).Assembly.Location);
+		const BindingFlags All = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+
+		/// <summary>A fresh copy of the shipped database, and the program's folder as working folder.</summary>
+		public static void ResetDatabase()
+		{
+			Environment.CurrentDirectory = Dir;
+			File.Copy(Path.Combine(Dir, "../CalcMeasures/measures.sdf"), Path.Combine(Dir, "measures.sdf"), true);
+		}
+
+		public static T Get<T>(object o, string field)
+		{
+			return (T)o.GetType().GetField(field, All).GetValue(o);
+		}
+
+		public static object Call(object o, string method, params object[] args)
+		{
+			for (Type t = o.GetType(); t != null; t = t.BaseType)
+				foreach (MethodInfo m in t.GetMethods(All))
+					if (m.Name == method && m.GetParameters().Length == args.Length)
+						return m.Invoke(o, args);
+			throw new MissingMethodException(method);
+		}
+
+		/// <summary>Raises a control's click, as a user's click does.</summary>
+		public static void Click(Control c)
+		{
+			Call(c, "OnClick", EventArgs.Empty);
+		}
+
+		/// <summary>
+		/// Runs act; each modal dialog that opens meanwhile is recorded ("caption: text"), handed to answer and closed.
+		/// </summary>
+		public static List<string> Modal(Action act, Action<Form> answer = null)
+		{
+			List<string> seen = new List<string>();
+			List<Form> handled = new List<Form>();
+			Timer timer = new Timer();
+			timer.Interval = 50;
+			timer.Tick += delegate
+			{
+				foreach (Form f in new List<Form>(EnumerateForms()))
+				{
+					if (!f.Modal || handled.Contains(f))
+						continue;
+					handled.Add(f);
+					FieldInfo text = f.GetType().GetField("msgbox_text", All);
+					seen.Add(f.Text + ": " + (text != null ? text.GetValue(f) : ""));
+					if (answer != null)
+						answer(f);
+					f.DialogResult = DialogResult.OK;
+					f.Close();
+				}
+			};
+			timer.Start();
+			try
+			{
+				act();
+				Application.DoEvents();
+			}
+			finally
+			{
+				timer.Stop();
+			}
+			return seen;
+		}
+
+		static IEnumerable<Form> EnumerateForms()
+		{
+			foreach (Form f in Application.OpenForms)
+				yield return f;
+		}
+	}
+}
