@@ -11,8 +11,8 @@ namespace CalcMeasuresTests
 		public void StartShowsRegistrationThenFirstCategoryWithItsRows()
 		{
 			Ui.ResetDatabase();
-			CalcMeasures.CalcMeasures form = new CalcMeasures.CalcMeasures();
-			List<string> dialogs = Ui.Modal(delegate { form.Show(); });
+			CalcMeasures.CalcMeasures form = null;
+			List<string> dialogs = Ui.Modal(delegate { form = new CalcMeasures.CalcMeasures(); form.Show(); });
 
 			Assert.Equal(new[] { "Registration Form: " }, dialogs);
 			Assert.Equal("Area", form.cbTopics.Text);

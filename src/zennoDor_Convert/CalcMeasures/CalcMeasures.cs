@@ -758,9 +758,9 @@ namespace CalcMeasures
 
             for (int i = 0; i < arrDetails.Length; i++)
             {
-                if (arrDetails[i].txtBox.BackColor != Color.White)
+                if (arrDetails[i].txtBox.BackColor == BackColorActive)
                 {
-                    arrDetails[i].txtBox.Text = arrDetails[i].txtBox.Text;
+                    arrDetails[i].txtBox.Focus();
                     btnCon();
                     break;
                 }
