@@ -17,6 +17,7 @@ namespace CalcMeasuresTests
 		{
 			Ui.ResetDatabase();
 			Ui.Modal(delegate { form = new CalcMeasures.CalcMeasures(); form.Show(); form.Activate(); });
+			Ui.Get<Spinbtn>(form, "spnbtn").SetValue(2);
 		}
 
 		public void Dispose()

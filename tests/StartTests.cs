@@ -21,7 +21,7 @@ namespace CalcMeasuresTests
 			Assert.Equal("m2", rows[0].sCode);
 			Assert.True(form.Controls.Contains(rows[0]));
 			Assert.NotNull(Ui.Get<KBD>(form, "kbd").Parent);
-			Assert.Equal(2, Ui.Get<Spinbtn>(form, "spnbtn").GetValue());
+			Assert.Equal(3, Ui.Get<Spinbtn>(form, "spnbtn").GetValue());
 			form.Dispose();
 		}
 	}

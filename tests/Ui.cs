@@ -18,7 +18,7 @@ namespace CalcMeasuresTests
 		public static void ResetDatabase()
 		{
 			Environment.CurrentDirectory = Dir;
-			File.Copy(Path.Combine(Dir, "../CalcMeasures/measures.sdf"), Path.Combine(Dir, "measures.sdf"), true);
+			File.Copy(Path.Combine(Dir, "measures.orig"), Path.Combine(Dir, "measures.sdf"), true);
 		}
 
 		public static T Get<T>(object o, string field)

@@ -33,6 +33,14 @@ namespace ZENNODOR_ImageButton
 		/// </summary>
 		public event ImageButtonEventHandler CustomClick;
 
+		/// <summary>
+		/// Every press is a click - two quick presses are two clicks, not a double click
+		/// </summary>
+		public ImageButton()
+		{
+			SetStyle(ControlStyles.StandardDoubleClick, false);
+		}
+
 		#region public prop.
 			public short Action
 			{

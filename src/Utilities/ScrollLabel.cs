@@ -19,6 +19,20 @@ namespace scrollNew
 			labRef.ForeColor = Color.White;
 			Controls.Add(labRef);
 			labRef.BringToFront();
+			labRef.MouseDown += new MouseEventHandler(labRef_MouseDown);
+			labRef.MouseUp += new MouseEventHandler(labRef_MouseUp);
+		}
+
+		//-----------------------------------------------------------------
+		// the label takes the presses itself: hand them on as presses of the ScrollLabel
+		private void labRef_MouseDown(object sender, MouseEventArgs e)
+		{
+			OnMouseDown(e);
+		}
+
+		private void labRef_MouseUp(object sender, MouseEventArgs e)
+		{
+			OnMouseUp(e);
 		}
 
 		public string FullText

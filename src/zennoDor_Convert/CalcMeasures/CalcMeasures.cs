@@ -397,6 +397,7 @@ namespace CalcMeasures
                     nLoadedflag = true;
                     cbTopics.SelectedIndex = 0;
                 }
+                AutoRun();
 
                 ChangeLanguage();
 
@@ -468,7 +469,6 @@ namespace CalcMeasures
                 set.ShowDialog();
                 set.Dispose();
                 InitContextMenu();
-                RefreshFields(iTopic_id);
             }
             int DetailCount = DBCE.GetCountFromTable("measures_details", "itopic = " + iTopic_id.ToString() + " AND iview = 1");
             if (DetailCount >= 0)
@@ -710,19 +710,11 @@ namespace CalcMeasures
                 if (DBCE.GetCountFromTable("measures_sys", "isave = 1") == 1)
                 {
                     DBCE.GetAutoRunParameters(out iTopicIndex, out iSpinValue);
-                    if (iTopicIndex == 0)
-                    {
-                        this.LoadDetails(1);
-                        nCurrentDetailNr = 1;
-                    }
-                    else
-                        this.cbTopics.SelectedIndex = iTopicIndex - 1;
+                    this.cbTopics.SelectedIndex = iTopicIndex;
                     spnbtn.SetValue(iSpinValue);
                 }
                 else
                 {
-                    this.LoadDetails(1);
-                    nCurrentDetailNr = 1;
                     spnbtn.SetValue(iSpinValue);
                 }
 
