@@ -407,6 +407,7 @@ namespace CalcMeasures
 			// AddNewCategory
 			// 
 			this.ClientSize = new System.Drawing.Size(250, 295);
+			this.Font = new System.Drawing.Font("Microsoft Sans Serif", 8F, System.Drawing.FontStyle.Regular);
 			this.Controls.Add(this.panTB);
 			this.Controls.Add(this.panNavBar);
 			this.Controls.Add(this.butDelCat);
@@ -435,7 +436,7 @@ namespace CalcMeasures
 				if((int)((DataRowView)this.cbCategory.Items[this.cbCategory.SelectedIndex])["itopic_id"] == 9)
 				{
 					MessageBox.Show(mBox3, mBoxMessage, MessageBoxButtons.OK, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1);					
-					this.cbCategory.SelectedIndex = whichTopic; 
+					this.cbCategory.SelectedValue = whichTopic; 
 				}
 				else
 				{
@@ -1051,7 +1052,7 @@ namespace CalcMeasures
 			if(!insDelFlag && dt.Rows.Count > 0 && IsNumber(this.tbCoef.Text))
 			{
 				double value = double.Parse(this.tbCoef.Text, Globals.NFI);
-				this.dataGrid1[prevRowIndex,2] = value.ToString().Replace(".",",");
+				this.dataGrid1[dataGrid1.CurrentRowIndex,2] = value.ToString();
 			}
 		}
 		
