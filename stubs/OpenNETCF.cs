@@ -1,5 +1,5 @@
 // Stand-in for the parts of OpenNETCF's Smart Device Framework the program calls:
-// the clipboard and Process.Start hand on to System.Windows.Forms and System.Diagnostics.
+// the clipboard and Process.Start hand on to System.Windows.Forms and System.Diagnostics (xdg-open).
 using System;
 
 namespace OpenNETCF
@@ -33,9 +33,10 @@ namespace OpenNETCF.Diagnostics
 {
 	public class Process
 	{
+		// the device's shell opens a document; here the desktop's opener, xdg-open, does
 		public static System.Diagnostics.Process Start(string fileName)
 		{
-			return System.Diagnostics.Process.Start(fileName);
+			return System.Diagnostics.Process.Start("xdg-open", "\"" + fileName.Replace('\\', '/') + "\"");
 		}
 	}
 }
