@@ -48,6 +48,7 @@ namespace CalcMeasuresTests
 			MouseEventArgs press = new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0);
 			Ui.Call(label, "OnMouseDown", press);
 			Assert.Equal("km", Detail.DetailPushed);
+			Assert.Equal(112 + 2 * 7, km.Width);
 			CalcMeasures.CalcMeasures.contextMenu1.MenuItems[0].PerformClick();
 
 			Assert.Equal(new[] { "m", "dm", "cm", "mm", "mi", "yd", "ft", "in", "nmi" }, Codes(form));
