@@ -151,6 +151,13 @@ namespace CalcMeasuresTests
 			backup.Dispose();
 			Ui.Modal(delegate { Ui.Get<MenuItem>(form, "menuItem3").PerformClick(); });
 			Assert.Equal(7, form.cbTopics.Items.Count);
+
+			File.WriteAllText(copy, "no database");
+			backup = new BackUpFrm("GalsaLio", "measures.sdf", "itopic_id", "measures_topics");
+			backup.Show();
+			Assert.StartsWith("Restore: The backup cannot be restored", Ui.Modal(delegate { Ui.Get<Button>(backup, "butRestore").PerformClick(); })[0]);
+			Assert.Equal(7, new Calc.DBCal("Data Source = " + Ui.Dir + "/measures.sdf").GetCountFromTable("measures_topics", ""));
+			backup.Dispose();
 			File.Delete(copy);
 		}
 

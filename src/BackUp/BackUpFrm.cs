@@ -15,7 +15,6 @@ namespace CalcMeasures
 		#region private fields
 			private System.Windows.Forms.Button butBackup;
 			private System.Windows.Forms.Button butRestore;
-			private string dbFile;
 			private string keyColumn;
 			private string table;
 			private string dbPath;
@@ -31,7 +30,6 @@ namespace CalcMeasures
 		/// <param name="table">Table that a backup must hold</param>
 		public BackUpFrm(string progName, string dbFile, string keyColumn, string table)
 		{
-			this.dbFile = dbFile;
 			this.keyColumn = keyColumn;
 			this.table = table;
 			dbPath = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), dbFile);
