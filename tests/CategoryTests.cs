@@ -17,7 +17,7 @@ namespace CalcMeasuresTests
 		public CategoryTests()
 		{
 			Ui.ResetDatabase();
-			db = new Calc.DBCal("Data Source = " + Ui.Dir + "/measures.sdf");
+			db = Ui.Database();
 		}
 
 		public void Dispose()
@@ -90,8 +90,7 @@ namespace CalcMeasuresTests
 			dialog.Close();
 			Assert.Equal(1, Count("cmeasure_code = 'J' AND isBaseVal = 1 AND cmeasure_to = 'J'"));
 
-			CalcMeasures.CalcMeasures form = null;
-			Ui.Modal(delegate { form = new CalcMeasures.CalcMeasures(); form.Show(); });
+			CalcMeasures.CalcMeasures form = Ui.Start();
 			form.cbTopics.SelectedIndex = form.cbTopics.FindStringExact("Energy");
 			Detail[] rows = Ui.Get<Detail[]>(form, "arrDetails");
 			rows[0].sTxtValue = "1";
@@ -173,8 +172,7 @@ namespace CalcMeasuresTests
 				Ui.Modal(delegate { categories.SelectedIndex = categories.FindStringExact("Temperature"); }));
 			Assert.Equal("Area", categories.Text);
 
-			CalcMeasures.CalcMeasures form = null;
-			Ui.Modal(delegate { form = new CalcMeasures.CalcMeasures(); form.Show(); });
+			CalcMeasures.CalcMeasures form = Ui.Start();
 			form.cbTopics.SelectedIndex = form.cbTopics.FindStringExact("Temperature");
 			Assert.Equal(new[] { "Warning: You cannot edit Category 'Temperature'." },
 				Ui.Modal(delegate { Ui.Get<MenuItem>(form, "miEditTopic").PerformClick(); }));

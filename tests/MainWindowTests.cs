@@ -16,7 +16,7 @@ namespace CalcMeasuresTests
 		public MainWindowTests()
 		{
 			Ui.ResetDatabase();
-			Ui.Modal(delegate { form = new CalcMeasures.CalcMeasures(); form.Show(); form.Activate(); });
+			form = Ui.Start();
 			Ui.Get<Spinbtn>(form, "spnbtn").SetValue(2);
 		}
 
@@ -141,17 +141,13 @@ namespace CalcMeasuresTests
 		{
 			Choose("Mass");
 			Assert.Equal(new[] { "kg", "g", "mg", "t", "lb", "oz" }, Array.ConvertAll(Rows, delegate(Detail d) { return d.sCode; }));
-			int shown = 0;
-			foreach (Control c in form.Controls)
-				if (c is Detail)
-					shown++;
-			Assert.Equal(6, shown);
+			Assert.Equal(6, Ui.ShownRows(form));
 		}
 
 		[Fact]
 		public void OverNineShownRowsWarnAndOpenSettings()
 		{
-			new Calc.DBCal("Data Source = " + Ui.Dir + "/measures.sdf").ExecuteSQLCEQuery("UPDATE measures_details SET iview = 1 WHERE itopic = 2");
+			Ui.Database().ExecuteSQLCEQuery("UPDATE measures_details SET iview = 1 WHERE itopic = 2");
 			List<string> dialogs = Ui.Modal(delegate { Choose("Length"); }, delegate(Form f)
 			{
 				if (f is Settings)

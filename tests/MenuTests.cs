@@ -35,11 +35,6 @@ namespace CalcMeasuresTests
 				form.Dispose();
 		}
 
-		void Start()
-		{
-			Ui.Modal(delegate { form = new CalcMeasures.CalcMeasures(); form.Show(); form.Activate(); });
-		}
-
 		/// <summary>A second language for the test: every English text with "[de] " before it.</summary>
 		static void MakeGerman()
 		{
@@ -73,7 +68,7 @@ namespace CalcMeasuresTests
 		public void LanguagesListsLoadsAndTheMainWindowFollows()
 		{
 			MakeGerman();
-			Start();
+			form = Ui.Start();
 			Ui.Modal(delegate { Ui.Get<MenuItem>(form, "miLanguages").PerformClick(); }, delegate(Form lang)
 			{
 				ListBox list = Ui.Get<ListBox>(lang, "lbLang");
@@ -89,7 +84,7 @@ namespace CalcMeasuresTests
 		[Fact]
 		public void HelpOpensThePageOfTheLanguageElseSaysSoAndOpensEnglish()
 		{
-			Start();
+			form = Ui.Start();
 			List<string> dialogs;
 			string[] opened = Opened(delegate { Ui.Get<MenuItem>(form, "miHelp").PerformClick(); }, out dialogs);
 			Assert.Empty(dialogs);
@@ -110,7 +105,7 @@ namespace CalcMeasuresTests
 		[Fact]
 		public void EditMenuCutsCopiesAndPastesOnTheFocusedRow()
 		{
-			Start();
+			form = Ui.Start();
 			Clipboard.SetText(" ");
 			TextBox row = Ui.Get<Detail[]>(form, "arrDetails")[1].txtBox;
 			row.Focus();
@@ -140,13 +135,13 @@ namespace CalcMeasuresTests
 		{
 			string copy = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "GalsaLio/measures.sdf");
 			File.Delete(copy);
-			Start();
+			form = Ui.Start();
 			BackUpFrm backup = new BackUpFrm("GalsaLio", "measures.sdf", "itopic_id", "measures_topics");
 			backup.Show();
 			Assert.Equal(new[] { "Restore: There is no backup of the database in " + copy + "." }, Ui.Modal(delegate { Ui.Get<Button>(backup, "butRestore").PerformClick(); }));
 			Assert.Equal(new[] { "Backup: The database was saved to " + copy + "." }, Ui.Modal(delegate { Ui.Get<Button>(backup, "butBackup").PerformClick(); }));
 
-			new Calc.DBCal("Data Source = " + Ui.Dir + "/measures.sdf").ExecuteSQLCEQuery("INSERT INTO measures_topics VALUES (10, 'Energy', NULL, 0)");
+			Ui.Database().ExecuteSQLCEQuery("INSERT INTO measures_topics VALUES (10, 'Energy', NULL, 0)");
 			Assert.Equal(new[] { "Restore: The database was restored. It holds 7 categories." }, Ui.Modal(delegate { Ui.Get<Button>(backup, "butRestore").PerformClick(); }));
 			backup.Dispose();
 			Ui.Modal(delegate { Ui.Get<MenuItem>(form, "menuItem3").PerformClick(); });
@@ -156,7 +151,7 @@ namespace CalcMeasuresTests
 			backup = new BackUpFrm("GalsaLio", "measures.sdf", "itopic_id", "measures_topics");
 			backup.Show();
 			Assert.StartsWith("Restore: The backup cannot be restored", Ui.Modal(delegate { Ui.Get<Button>(backup, "butRestore").PerformClick(); })[0]);
-			Assert.Equal(7, new Calc.DBCal("Data Source = " + Ui.Dir + "/measures.sdf").GetCountFromTable("measures_topics", ""));
+			Assert.Equal(7, Ui.Database().GetCountFromTable("measures_topics", ""));
 			backup.Dispose();
 			File.Delete(copy);
 		}
@@ -182,13 +177,13 @@ namespace CalcMeasuresTests
 		[Fact]
 		public void ExitClosesAndSavesTheState()
 		{
-			Start();
+			form = Ui.Start();
 			form.cbTopics.SelectedIndex = 2;
 			Ui.Get<Spinbtn>(form, "spnbtn").SetValue(4);
 			Ui.Get<MenuItem>(form, "menuItem1").PerformClick();
 			Assert.False(form.Visible);
 			int topic, scale;
-			new Calc.DBCal("Data Source = " + Ui.Dir + "/measures.sdf").GetAutoRunParameters(out topic, out scale);
+			Ui.Database().GetAutoRunParameters(out topic, out scale);
 			Assert.Equal(2, topic);
 			Assert.Equal(4, scale);
 		}

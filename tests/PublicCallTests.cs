@@ -18,7 +18,7 @@ namespace CalcMeasuresTests
 		public PublicCallTests()
 		{
 			Ui.ResetDatabase();
-			db = new Calc.DBCal("Data Source = " + Ui.Dir + "/measures.sdf");
+			db = Ui.Database();
 		}
 
 		[Fact]

@@ -16,13 +16,6 @@ namespace CalcMeasuresTests
 			Ui.ResetDatabase();
 		}
 
-		static CalcMeasures.CalcMeasures Start()
-		{
-			CalcMeasures.CalcMeasures form = null;
-			Ui.Modal(delegate { form = new CalcMeasures.CalcMeasures(); form.Show(); });
-			return form;
-		}
-
 		static string[] Codes(CalcMeasures.CalcMeasures form)
 		{
 			return Array.ConvertAll(Ui.Get<Detail[]>(form, "arrDetails"), delegate(Detail d) { return d.sCode; });
@@ -39,7 +32,7 @@ namespace CalcMeasuresTests
 		[Fact]
 		public void PickingAHiddenMeasureTakesThePlaceOfThePressedRow()
 		{
-			CalcMeasures.CalcMeasures form = Start();
+			CalcMeasures.CalcMeasures form = Ui.Start();
 			form.cbTopics.SelectedIndex = form.cbTopics.FindStringExact("Length");
 			Assert.Equal(new[] { "dm", "um", "nm" }, MenuTexts());
 
@@ -74,7 +67,7 @@ namespace CalcMeasuresTests
 			Ui.Get<CheckBox>(settings, "chbSave").Checked = true;
 			Assert.Empty(Ui.Modal(delegate { settings.Close(); }));
 
-			Calc.DBCal db = new Calc.DBCal("Data Source = " + Ui.Dir + "/measures.sdf");
+			Calc.DBCal db = Ui.Database();
 			Assert.Equal(9, db.GetCountFromTable("measures_details", "itopic = 2 AND iview = 1"));
 			Assert.Equal(1, db.GetCountFromTable("measures_sys", "isave = 1"));
 			Settings again = new Settings(2);
@@ -85,25 +78,21 @@ namespace CalcMeasuresTests
 		[Fact]
 		public void ClosingSavesCategoryAndAccuracyWhichTheNextStartRestores()
 		{
-			CalcMeasures.CalcMeasures form = Start();
+			CalcMeasures.CalcMeasures form = Ui.Start();
 			form.cbTopics.SelectedIndex = 2;
 			Ui.Get<Spinbtn>(form, "spnbtn").SetValue(5);
 			form.Close();
 
-			form = Start();
+			form = Ui.Start();
 			Assert.Equal(0, form.cbTopics.SelectedIndex);
 			Assert.Equal(3, Ui.Get<Spinbtn>(form, "spnbtn").GetValue());
 			form.Dispose();
 
-			new Calc.DBCal("Data Source = " + Ui.Dir + "/measures.sdf").ExecuteSQLCEQuery("UPDATE measures_sys SET isave = 1, itopic = 2, iscale = 5");
-			form = Start();
+			Ui.Database().ExecuteSQLCEQuery("UPDATE measures_sys SET isave = 1, itopic = 2, iscale = 5");
+			form = Ui.Start();
 			Assert.Equal("Mass", form.cbTopics.Text);
 			Assert.Equal(5, Ui.Get<Spinbtn>(form, "spnbtn").GetValue());
-			int shown = 0;
-			foreach (Control c in form.Controls)
-				if (c is Detail)
-					shown++;
-			Assert.Equal(6, shown);
+			Assert.Equal(6, Ui.ShownRows(form));
 			Assert.Equal(new[] { "st", "ct" }, MenuTexts());
 			form.Dispose();
 		}

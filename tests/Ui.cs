@@ -21,6 +21,30 @@ namespace CalcMeasuresTests
 			File.Copy(Path.Combine(Dir, "measures.orig"), Path.Combine(Dir, "measures.sdf"), true);
 		}
 
+		/// <summary>The database of the tests, as the program's classes open it.</summary>
+		public static Calc.DBCal Database()
+		{
+			return new Calc.DBCal("Data Source = " + Dir + "/measures.sdf");
+		}
+
+		/// <summary>Starts the main window as Main does, its registration dialog closed.</summary>
+		public static CalcMeasures.CalcMeasures Start()
+		{
+			CalcMeasures.CalcMeasures form = null;
+			Modal(delegate { form = new CalcMeasures.CalcMeasures(); form.Show(); form.Activate(); });
+			return form;
+		}
+
+		/// <summary>How many rows (Detail controls) stand on the main window.</summary>
+		public static int ShownRows(Form form)
+		{
+			int shown = 0;
+			foreach (Control c in form.Controls)
+				if (c is CalcMeasures.Detail)
+					shown++;
+			return shown;
+		}
+
 		public static T Get<T>(object o, string field)
 		{
 			return (T)o.GetType().GetField(field, All).GetValue(o);

@@ -101,7 +101,6 @@ namespace CalcMeasures
 				conn.Open();
 				SqlCeCommand cmd = new SqlCeCommand("SELECT COUNT(" + keyColumn + ") FROM " + table, conn);
 				string count = cmd.ExecuteScalar().ToString();
-				conn.Close();
 				File.Copy(backupPath, dbPath, true);
 				MessageBox.Show("The database was restored. It holds " + count + " categories.", "Restore");
 			}
