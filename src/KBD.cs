@@ -38,6 +38,7 @@ namespace CalcMeasures
 				key.BackColor = Color.Black;
 				key.ForeColor = Color.White;
 				key.Click += new EventHandler(key_Click);
+				key.DoubleClick += new EventHandler(key_Click);
 				this.Controls.Add(key);
 			}
 		}

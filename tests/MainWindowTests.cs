@@ -103,10 +103,11 @@ namespace CalcMeasuresTests
 			Row("m").sTxtValue = "7";
 			Ui.Call(Row("km").txtBox, "OnGotFocus", EventArgs.Empty);
 			KBD kbd = Ui.Get<KBD>(form, "kbd");
-			foreach (string key in new[] { "-", "2", ".", "5", "0", "<" })
+			string[] keys = { "-", "2", ".", "5", "0", "<" };
+			for (int i = 0; i < keys.Length; i++)
 				foreach (Control k in kbd.Controls)
-					if (k.Text == key)
-						Ui.Click(k);
+					if (k.Text == keys[i])
+						Ui.Press(k, i % 2 == 1);
 			Assert.Equal("-2.5", Row("km").txtBox.Text);
 			Assert.Equal("", Row("m").txtBox.Text);
 			foreach (Control k in kbd.Controls)
@@ -119,12 +120,13 @@ namespace CalcMeasuresTests
 		public void AccuracyAndCommaAllignShapeTheNextConversion()
 		{
 			Spinbtn spin = Ui.Get<Spinbtn>(form, "spnbtn");
-			Ui.Click(Ui.Get<Control>(spin, "btnUp"));
-			Assert.Equal(3, spin.GetValue());
+			for (int i = 0; i < 4; i++)
+				Ui.Press(Ui.Get<Control>(spin, "btnUp"), i % 2 == 1);
+			Assert.Equal(6, spin.GetValue());
 			Choose("Length");
 			Row("km").sTxtValue = "1";
 			Convert();
-			Assert.Equal("1'000.000", Row("m").txtBox.Text);
+			Assert.Equal("1'000.000000", Row("m").txtBox.Text);
 
 			CheckBox commaAllign = Ui.Get<CheckBox>(form, "cbAddNulls");
 			Assert.Empty(Ui.Modal(delegate { Ui.Click(commaAllign); }));

@@ -66,6 +66,16 @@ namespace CalcMeasuresTests
 		}
 
 		/// <summary>
+		/// A real press of the mouse on c, one of several in quick succession: the windowing system
+		/// hands the second of two quick presses on the same spot on as a double click.
+		/// </summary>
+		public static void Press(Control c, bool second)
+		{
+			Call(c, "WndProc", Message.Create(c.Handle, second ? 0x0203 : 0x0201, (IntPtr)1, IntPtr.Zero));
+			Call(c, "WndProc", Message.Create(c.Handle, 0x0202, IntPtr.Zero, IntPtr.Zero));
+		}
+
+		/// <summary>
 		/// Runs act; each modal dialog that opens meanwhile is recorded ("caption: text"), handed to answer and closed.
 		/// </summary>
 		public static List<string> Modal(Action act, Action<Form> answer = null)

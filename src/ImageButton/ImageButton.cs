@@ -33,14 +33,6 @@ namespace ZENNODOR_ImageButton
 		/// </summary>
 		public event ImageButtonEventHandler CustomClick;
 
-		/// <summary>
-		/// Every press is a click - two quick presses are two clicks, not a double click
-		/// </summary>
-		public ImageButton()
-		{
-			SetStyle(ControlStyles.StandardDoubleClick, false);
-		}
-
 		#region public prop.
 			public short Action
 			{
@@ -113,6 +105,15 @@ namespace ZENNODOR_ImageButton
 				base.OnClick(e);
 				if (CustomClick != null)
 					CustomClick(this, e);
+			}
+
+			/// <summary>
+			/// Every press is a click - the second of two quick presses comes as a double click
+			/// </summary>
+			protected override void OnDoubleClick(EventArgs e)
+			{
+				base.OnDoubleClick(e);
+				OnClick(e);
 			}
 		#endregion
 	}
