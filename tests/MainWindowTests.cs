@@ -139,6 +139,29 @@ namespace CalcMeasuresTests
 		}
 
 		[Fact]
+		public void TypingAndEscapeInTheCategoryListsKeepACategoryChosen()
+		{
+			Choose("Length");
+			Ui.Type(form.cbTopics, "Mass\x1b\x1b");
+			Assert.Equal("Speed", form.cbTopics.Text);
+			Assert.Equal("m/s", Rows[0].sCode);
+			Assert.StartsWith("Settings", Ui.Modal(delegate { Ui.Get<MenuItem>(form, "menuItem4").PerformClick(); })[0]);
+
+			int chosen = -1;
+			List<string> dialogs = Ui.Modal(delegate { Ui.Get<MenuItem>(form, "miEditTopic").PerformClick(); }, delegate(Form f)
+			{
+				ComboBox categories = f is AddNewCategory ? Ui.Get<ComboBox>(f, "cbCategory") : null;
+				if (categories != null)
+				{
+					Ui.Type(categories, "L\x1b");
+					chosen = categories.SelectedIndex;
+				}
+			});
+			Assert.Equal(new[] { "Edit Category: " }, dialogs);
+			Assert.Equal(1, chosen);
+		}
+
+		[Fact]
 		public void ChoosingACategoryShowsOnlyItsRows()
 		{
 			Choose("Mass");

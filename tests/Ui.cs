@@ -75,6 +75,14 @@ namespace CalcMeasuresTests
 			Call(c, "WndProc", Message.Create(c.Handle, 0x0202, IntPtr.Zero, IntPtr.Zero));
 		}
 
+		/// <summary>Keys typed into the focused control c, each as the windowing system hands it on.</summary>
+		public static void Type(Control c, string keys)
+		{
+			foreach (char key in keys)
+				foreach (int msg in new[] { 0x0100, 0x0102, 0x0101 })
+					Call(c, "WndProc", Message.Create(c.Handle, msg, (IntPtr)(msg == 0x0102 ? key : char.ToUpper(key)), IntPtr.Zero));
+		}
+
 		/// <summary>
 		/// Runs act; each modal dialog that opens meanwhile is recorded ("caption: text"), handed to answer and closed.
 		/// </summary>

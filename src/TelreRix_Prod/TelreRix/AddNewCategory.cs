@@ -236,6 +236,7 @@ namespace CalcMeasures
 			// 
 			// cbCategory
 			// 
+			this.cbCategory.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
 			this.cbCategory.Location = new System.Drawing.Point(0, 16);
 			this.cbCategory.Size = new System.Drawing.Size(120, 22);
 			this.cbCategory.SelectedIndexChanged += new System.EventHandler(this.cbCategory_SelectedIndexChanged);

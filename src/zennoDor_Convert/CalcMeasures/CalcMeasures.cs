@@ -304,6 +304,7 @@ namespace CalcMeasures
             //
             // cbTopics
             //
+            this.cbTopics.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.cbTopics.Location = new System.Drawing.Point(4, 4);
             this.cbTopics.Size = new System.Drawing.Size(154, 22);
             this.cbTopics.SelectedIndexChanged += new System.EventHandler(this.cbTopics_SelectedIndexChanged);
