@@ -150,9 +150,9 @@ namespace CalcMeasuresTests
 			int chosen = -1;
 			List<string> dialogs = Ui.Modal(delegate { Ui.Get<MenuItem>(form, "miEditTopic").PerformClick(); }, delegate(Form f)
 			{
-				ComboBox categories = f is AddNewCategory ? Ui.Get<ComboBox>(f, "cbCategory") : null;
-				if (categories != null)
+				if (f is AddNewCategory)
 				{
+					ComboBox categories = Ui.Get<ComboBox>(f, "cbCategory");
 					Ui.Type(categories, "L\x1b");
 					chosen = categories.SelectedIndex;
 				}
