@@ -221,7 +221,9 @@ namespace CalcMeasures
 				private void textBox1_TextChanged(object sender, System.EventArgs e)
 				{
                   string txtVal = txtBox.Text; 
+                  int caret = txtBox.SelectionStart;
                   sTxtValue = txtBox.Text;
+                  txtBox.SelectionStart = caret;
 				}
 
 			

@@ -309,7 +309,8 @@ namespace CustomListView
 			
 				public void ColumnClick_method(object sender, System.Windows.Forms.ColumnClickEventArgs e)
 				{
-				
+					if( DataSource == null ) return;
+					if( DataSource is DataTable ) m_DataSource = new DataView( (DataTable) DataSource );
 					SetSortValue( ((DataView) DataSource).Table.Columns[e.Column].ColumnName, GetNextOrderState() );              
 					RefreshList(DataSource);
 				}

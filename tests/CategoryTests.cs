@@ -156,6 +156,18 @@ namespace CalcMeasuresTests
 			Assert.Equal(new[] { "Question: Are you sure you want to delete 'megajoule - MJ' measure?" }, Press("butCut"));
 			Assert.Equal(0, Count("cmeasure_code = 'MJ'"));
 			Assert.Equal(2, grid.BindingContext[grid.DataSource].Count);
+
+			Measure("megajoule", "MJ", "1000000");
+			Measure("gigajoule", "GJ", "1000000000");
+			grid.CurrentRowIndex = 1;
+			Part<TextBox>("tbExistingParam").Text = "metre";
+			Assert.Equal(new[] { "Warning: The input name for a new parameter is already existing." }, Ui.Modal(delegate { grid.CurrentRowIndex = 2; }));
+			grid.CurrentRowIndex = 3;
+			Part<TextBox>("tbExistingParam").Text = "gigajoules";
+			Part<TextBox>("tbAbbreviation").Text = "GJs";
+			grid.CurrentRowIndex = 2;
+			Assert.Equal(1, Count("cmeasure_code = 'kJ'"));
+			Assert.Equal(1, Count("cmeasure_code = 'GJs'"));
 		}
 
 		[Fact]

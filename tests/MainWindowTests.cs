@@ -57,13 +57,14 @@ namespace CalcMeasuresTests
 			Assert.Equal("1'000.00", Row("m").txtBox.Text);
 			Assert.Equal("100'000.00", Row("cm").txtBox.Text);
 			Assert.Equal("0.62", Row("mi").txtBox.Text);
+			Assert.False(Ui.Get<Calc.DBCal>(form, "DBCE").bError);
 		}
 
 		[Fact]
 		public void NegativeValuesKeepTheirSignBeforeTheGrouping()
 		{
 			Choose("Length");
-			Row("mi").sTxtValue = "-2.5";
+			Ui.Type(Row("mi").txtBox, "-2,5");
 			Assert.Empty(Convert());
 			Assert.Equal("-4'023.36", Row("m").txtBox.Text);
 		}

@@ -68,6 +68,11 @@ namespace CalcMeasuresTests
 		public void LanguagesListsLoadsAndTheMainWindowFollows()
 		{
 			MakeGerman();
+			Lang none = new Lang(LangDir);
+			none.Show();
+			Ui.Get<Button>(none, "butLoad").PerformClick();
+			Assert.Equal(languageXml, File.ReadAllText(LangDir + "language.xml"));
+			none.Dispose();
 			form = Ui.Start();
 			Ui.Modal(delegate { Ui.Get<MenuItem>(form, "miLanguages").PerformClick(); }, delegate(Form lang)
 			{

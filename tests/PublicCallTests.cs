@@ -82,6 +82,10 @@ namespace CalcMeasuresTests
 			list.RefreshList(new DataView(table));
 			Assert.Equal(new[] { "inch", "metre" }, new[] { list.Items[0].Text, list.Items[1].Text });
 			Assert.True(list.Items[0].Checked);
+
+			list.DataSource = table;
+			list.ColumnClick_method(list, new ColumnClickEventArgs(0));
+			Assert.Equal(new[] { "metre", "inch" }, new[] { list.Items[0].Text, list.Items[1].Text });
 		}
 
 		[Fact]

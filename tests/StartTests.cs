@@ -23,6 +23,12 @@ namespace CalcMeasuresTests
 			Assert.NotNull(Ui.Get<KBD>(form, "kbd").Parent);
 			Assert.Equal(3, Ui.Get<Spinbtn>(form, "spnbtn").GetValue());
 			form.Dispose();
+
+			Ui.Database().ExecuteSQLCEQuery("DELETE FROM measures_topics WHERE itopic_id <> 2");
+			dialogs = Ui.Modal(delegate { form = new CalcMeasures.CalcMeasures(); form.Show(); });
+			Assert.Equal(new[] { "Registration Form: " }, dialogs);
+			Assert.Equal(9, Ui.Get<Detail[]>(form, "arrDetails").Length);
+			form.Dispose();
 		}
 	}
 }

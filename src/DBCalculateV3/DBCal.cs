@@ -384,6 +384,7 @@ using CustomListView;
                               iArrCount++;
                            }
 
+                        if(presTemperature)
                         for(int i = 0 ; i < arrDetails.Length; i++)
                         {
                            

@@ -169,6 +169,9 @@ namespace CalcMeasures
 			DataRow myRow = myDS.Tables[tableName].NewRow();
 			object [] myItemArray = new object[1];
 
+			if (txtSelectedLng.Text == "")
+				return;
+
 			try
 			{
 				myItemArray[0] = "lng" + txtSelectedLng.Text;
@@ -182,7 +185,8 @@ namespace CalcMeasures
 				myItemArray[0] = "lngEnglish";
 
 				myRow.ItemArray = myItemArray;
-				myDS.Tables[tableName].Rows.Add(myRow);
+				if (myRow.RowState == DataRowState.Detached)
+					myDS.Tables[tableName].Rows.Add(myRow);
 				myDS.WriteXml(LocationLangDLL + "language.xml");
 				this.Close();
 			}

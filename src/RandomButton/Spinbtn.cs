@@ -99,7 +99,7 @@ namespace CalcMeasures {
 
         private void btnup_Click(object sender, System.EventArgs e) {
             int a = GetValue();
-            if (a > maxValue) return;
+            if (a >= maxValue) return;
 
             SetValue((a + 1));
         }

@@ -812,6 +812,8 @@ namespace CalcMeasures
 						catch(Exception ex)
 						{
 							MessageBox.Show(ex.Message);
+							insDelFlag = false;
+							return;
 						}
 						finally
 						{
@@ -967,11 +969,10 @@ namespace CalcMeasures
                     this.dataGrid1[prevRowIndex, 1] = prevCode;
                     this.tbEqualize();
                     rowChanged = false;
-                    return;
                 }
             
 
-                if (ID[0] != String.Empty && this.textBoxValidate() && isTextChanged() && dataView[prevRowIndex]["isSysRecord"].ToString() != "1" && dataView[prevRowIndex]["isBaseVal"].ToString() != "1")
+                else if (ID[0] != String.Empty && this.textBoxValidate() && isTextChanged() && dataView[prevRowIndex]["isSysRecord"].ToString() != "1" && dataView[prevRowIndex]["isBaseVal"].ToString() != "1")
                 {
                     if (isParameterExistingByUpdate(tbExistingParam.Text, tbAbbreviation.Text, ID[1]) == true)
                     {

@@ -394,7 +394,7 @@ namespace CalcMeasures
 
                 if (cbTopics.Items.Count >= 1)
                 {
-                    cbTopics.SelectedIndex = 1;
+                    cbTopics.SelectedIndex = -1;
                     nLoadedflag = true;
                     cbTopics.SelectedIndex = 0;
                 }
@@ -851,7 +851,7 @@ namespace CalcMeasures
                 if (selectedText != string.Empty)
                 {
                     OpenNETCF.Windows.Forms.Clipboard.SetClipboardText(selectedText);
-                    ((TextBox)(TextBox)this.GetFocusedControl()).Text = ((TextBox)(TextBox)this.GetFocusedControl()).Text.Replace(((TextBox)(TextBox)this.GetFocusedControl()).SelectedText, string.Empty);
+                    ((TextBox)(TextBox)this.GetFocusedControl()).Text = ((TextBox)(TextBox)this.GetFocusedControl()).Text.Remove(((TextBox)(TextBox)this.GetFocusedControl()).SelectionStart, selectedText.Length);
                 }
             }
             catch (InvalidCastException)
@@ -1033,6 +1033,7 @@ namespace CalcMeasures
             {
                 Form lang = new Lang(LocationLangDLL);
                 lang.ShowDialog();
+                lang.Dispose();
                 ChangeLanguage();
             }
             catch (Exception ex)
