@@ -53,7 +53,6 @@ namespace CalcMeasures
 		string nextID = String.Empty;
 		Color Error = Color.Red;  // ERROR
         Color Focused = Color.White;
-		bool currCellFlag = false;
 		int selectedInd;
 		bool nLoadedflag = false;
 		bool insDelFlag = false;
@@ -760,7 +759,7 @@ namespace CalcMeasures
 		{
 			try
 			{
-				double dblTemp = Double.Parse(str, Globals.NFI);
+				Double.Parse(str, Globals.NFI);
 				return true;
 			}
 			catch
@@ -797,10 +796,6 @@ namespace CalcMeasures
 				{
 					if(MessageBox.Show(mBoxText8_1 + dataGrid1[dataGrid1.CurrentRowIndex,0] + " - " + dataGrid1[dataGrid1.CurrentRowIndex,1] + mBoxText8_2, mBoxQuestion, MessageBoxButtons.OKCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2)==DialogResult.OK)
 					{
-						string b = "0";
-						if(dt.Rows.Count > 0 && dataView[dataGrid1.CurrentRowIndex]["isBaseVal"].ToString() == "1")
-							b = "1";
-
 						String cmd = "DELETE FROM measures_details WHERE inr = " + dataView[dataGrid1.CurrentRowIndex]["inr"] + 
 							" AND itopic =" + dataView[dataGrid1.CurrentRowIndex]["itopic"] + " AND cmeasure_name = '" + SqlText(dataGrid1[dataGrid1.CurrentRowIndex,0]) + "'";
 						try
@@ -912,7 +907,7 @@ namespace CalcMeasures
 				cmd = new SqlCeCommand("Select count(cmeasure_code) from measures_details where (cmeasure_code = '"+ SqlText(code) +"') and (inr <> " + inr + ")", dbceconn);
 				res = int.Parse(cmd.ExecuteScalar().ToString());
 
-                if (int.Parse(cmd.ExecuteScalar().ToString()) > 0)
+                if (res > 0)
 				{
 					MessageBox.Show(mBoxText11, mBoxWarning, MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1);
 					dbceconn.Close();
@@ -1019,8 +1014,6 @@ namespace CalcMeasures
             
                 double value = double.Parse(prevFfactor, Globals.NFI);
                 this.tbCoef.Text = value.ToString(Globals.NFI);
-
-                currCellFlag = false;
             }	
         }
 

@@ -30,7 +30,6 @@ namespace CalcMeasures
 			public System.Windows.Forms.TextBox txtBox;
 			private scrollNew.ScrollLabel		lab1;
 			private System.Drawing.Bitmap		MyImage;
-			private bool leftAllign = false;
 			private PictureBox PicTB = new PictureBox();
 		#endregion
 
@@ -220,7 +219,6 @@ namespace CalcMeasures
 			#region priivat methods
 				private void textBox1_TextChanged(object sender, System.EventArgs e)
 				{
-                  string txtVal = txtBox.Text; 
                   int caret = txtBox.SelectionStart;
                   sTxtValue = txtBox.Text;
                   txtBox.SelectionStart = caret;

@@ -256,9 +256,7 @@ namespace CustomListView
 				
 				#region fill data into list
 
-				string connStr = strConnStr;
-
-				conn = new System.Data.SqlServerCe.SqlCeConnection(connStr);
+				conn = new System.Data.SqlServerCe.SqlCeConnection(strConnStr);
 				
 				System.Data.SqlServerCe.SqlCeCommand cmd = new System.Data.SqlServerCe.SqlCeCommand( strStmt,conn);
 

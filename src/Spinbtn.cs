@@ -101,12 +101,12 @@ namespace CalcMeasures {
             int a = GetValue();
             if (a >= maxValue) return;
 
-            SetValue((a + 1));
+            SetValue(a + 1);
         }
         private void btndown_Click(object sender, System.EventArgs e) {
             int a = GetValue();
             if (a > 0)
-                SetValue((a - 1));
+                SetValue(a - 1);
 
         }
         public int GetValue() {
@@ -120,7 +120,7 @@ namespace CalcMeasures {
         private void SetImage(string asm, string namespc, string path) {
             if (path != "" && asm != "" && namespc != "") {
                 try {
-                    Assembly Asm = Assembly.LoadFrom(@asm);
+                    Assembly Asm = Assembly.LoadFrom(asm);
                     Stream stm = Asm.GetManifestResourceStream(namespc + "." + path);
                     MyImage = new Bitmap(stm);
                 } catch (Exception) {

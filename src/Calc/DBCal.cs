@@ -311,7 +311,7 @@ using CustomListView;
                            if(dbcedatareader.GetInt32(3) != 2)
                            {
                               double dcFactor = dbcedatareader.GetDouble(0);
-                              dcBaseValue = (double)(dcBaseValue * (double)dbcedatareader.GetDouble(0));
+                              dcBaseValue = dcBaseValue * dcFactor;
                               sCode = dbcedatareader.GetString(2);
                            }
                            else if(dbcedatareader.GetInt32(3) == 2)
@@ -363,14 +363,9 @@ using CustomListView;
                         while(this.dbcedatareader.Read())
                            if(!presTemperature)
                            {
-                              int     iCnctDetailsNr = this.dbcedatareader.GetInt32(0);
-                           string  sCnctDetailCode = this.dbcedatareader.GetString(1);
-                           string  sCnctDetailTo = this.dbcedatareader.GetString(2);
                            double    dcCnctFactor = this.dbcedatareader.GetDouble(3);
-                           int     m_InumberOfEntry = this.dbcedatareader.GetInt32(0);
-                           string  sstrTableName = this.dbcedatareader.GetString(1);
 
-                              conv = System.Math.Round((double)dcBaseValue/dcCnctFactor, nDecimals);
+                              conv = System.Math.Round(dcBaseValue/dcCnctFactor, nDecimals);
                               sTxtValue = AddDigitalGroupingAndNulls(conv.ToString(Globals.NFI), nDecimals, addNulls);
                               arrDetails[iArrCount].sTxtValue = sTxtValue.Replace(",", ".");
                               iArrCount++;
@@ -722,7 +717,6 @@ using CustomListView;
                      try
                      {
                         c_menu.MenuItems.Clear();
-                        DataSet ds = new DataSet();
                         SqlCeCommand command = new SqlCeCommand("Select * from measures_details where iview = 0 and itopic = " +
                                                                    iTopicNR.ToString() , dbceconn);
                         this.dbceconn.Open();

@@ -48,7 +48,7 @@ namespace CalcMeasures
 			try
 			{
 				myDS.ReadXml(LocationLangDLL + "language.xml");
-				return ((Object[])myDS.Tables[tableName].Rows[0].ItemArray)[0].ToString();
+				return myDS.Tables[tableName].Rows[0].ItemArray[0].ToString();
 			}
 			catch (Exception)
 			{
@@ -91,7 +91,7 @@ namespace CalcMeasures
 			try
 			{
 				myDS.ReadXml(LocationLangDLL + "language.xml");
-				return ((Object[])myDS.Tables[tableName].Rows[0].ItemArray)[0].ToString();
+				return myDS.Tables[tableName].Rows[0].ItemArray[0].ToString();
 			}
 			catch (Exception)
 			{

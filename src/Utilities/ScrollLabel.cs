@@ -60,8 +60,6 @@ namespace scrollNew
 		}
 
 		//-----------------------------------------------------------------
-		private Point pointDown;
-		private Point pointUp;
 		private string fullText;
 		public System.Windows.Forms.Label labRef;
 

@@ -640,7 +640,6 @@ namespace CalcMeasures
                     arrDetails[i].txtBox.BackColor = BackColorInactive;
                 }
             }
-            ((TextBox)sender).BackColor = BackColorInactive;
             ((TextBox)sender).BackColor = BackColorFocused;
 
         }
@@ -785,7 +784,7 @@ namespace CalcMeasures
             string selectedText = string.Empty;
             try
             {
-                selectedText = ((TextBox)(TextBox)this.GetFocusedControl()).SelectedText;
+                selectedText = ((TextBox)this.GetFocusedControl()).SelectedText;
                 if (selectedText != string.Empty)
                 {
                     miCopy.Enabled = true;
@@ -797,7 +796,7 @@ namespace CalcMeasures
                     miCut.Enabled = false;
                 }
 
-                miPaste.Enabled = (OpenNETCF.Windows.Forms.Clipboard.GetClipboardText() != string.Empty) ? true : false;
+                miPaste.Enabled = OpenNETCF.Windows.Forms.Clipboard.GetClipboardText() != string.Empty;
             }
             catch (InvalidCastException)
             {
@@ -824,7 +823,7 @@ namespace CalcMeasures
 
             try
             {
-                selectedText = ((TextBox)(TextBox)this.GetFocusedControl()).SelectedText;
+                selectedText = ((TextBox)this.GetFocusedControl()).SelectedText;
 
                 if (selectedText != string.Empty)
                     OpenNETCF.Windows.Forms.Clipboard.SetClipboardText(selectedText);
@@ -847,11 +846,11 @@ namespace CalcMeasures
 
             try
             {
-                selectedText = ((TextBox)(TextBox)this.GetFocusedControl()).SelectedText;
+                selectedText = ((TextBox)this.GetFocusedControl()).SelectedText;
                 if (selectedText != string.Empty)
                 {
                     OpenNETCF.Windows.Forms.Clipboard.SetClipboardText(selectedText);
-                    ((TextBox)(TextBox)this.GetFocusedControl()).Text = ((TextBox)(TextBox)this.GetFocusedControl()).Text.Remove(((TextBox)(TextBox)this.GetFocusedControl()).SelectionStart, selectedText.Length);
+                    ((TextBox)this.GetFocusedControl()).Text = ((TextBox)this.GetFocusedControl()).Text.Remove(((TextBox)this.GetFocusedControl()).SelectionStart, selectedText.Length);
                 }
             }
             catch (InvalidCastException)
