@@ -7,7 +7,7 @@ using System.Reflection;
 using System.IO;
 using System.Data.SqlServerCe;
 using Calc;
-using IFD_ImageButton = ZENNODOR_ImageButton;
+using ZENNODOR_ImageButton;
 
 namespace CalcMeasures 
 {
@@ -45,16 +45,16 @@ namespace CalcMeasures
 		string mBoxText18 = "The maximal lenght for new abbreviation's name can not exceed 15 symbols";
 		string mBox3    = "You cannot edit Category 'Temperature'.";
 		bool rowChanged;
-		bool newCatToBeInseted=false;
+		bool newCatToBeInserted=false;
 		bool addCategory = false;
 		bool delCategory = false;
 		bool editCategory = false;
 		int whichTopic;
 		string nextID = String.Empty;
 		Color Error = Color.Red;  // ERROR
-        Color Focused = Color.White;
+        Color BackColorFocused = Color.White;
 		int selectedInd;
-		bool nLoadedflag = false;
+		bool loadedFlag = false;
 		bool insDelFlag = false;
 		string [] ID = new string[2];
 		int prevRowIndex;
@@ -79,9 +79,9 @@ namespace CalcMeasures
 		private System.Windows.Forms.Label labInsert;
 		private System.Windows.Forms.Button butDelCat;
 		private System.Windows.Forms.Panel panNavBar;
-		private IFD_ImageButton.ImageButton butCut;
-		private IFD_ImageButton.ImageButton butNewParam;
-		private IFD_ImageButton.ImageButton butUpdate;
+		private ZENNODOR_ImageButton.ImageButton butCut;
+		private ZENNODOR_ImageButton.ImageButton butNewParam;
+		private ZENNODOR_ImageButton.ImageButton butUpdate;
 		private System.Windows.Forms.Button butAdd;
 		private System.Windows.Forms.Panel panTB;
 		private System.Windows.Forms.DataGridTableStyle dataGridTableStyle1;
@@ -140,7 +140,7 @@ namespace CalcMeasures
 
 			if(!delete)
 			{
-                this.newCatToBeInseted = true;
+                this.newCatToBeInserted = true;
 				this.addCategory = true; 
 				ChangeLanguage();
 				this.tbCategory.Visible = true;
@@ -206,9 +206,9 @@ namespace CalcMeasures
 			this.labInsert = new System.Windows.Forms.Label();
 			this.butDelCat = new System.Windows.Forms.Button();
 			this.panNavBar = new System.Windows.Forms.Panel();
-			this.butNewParam = new IFD_ImageButton.ImageButton();
-			this.butCut = new IFD_ImageButton.ImageButton();
-			this.butUpdate = new IFD_ImageButton.ImageButton();
+			this.butNewParam = new ZENNODOR_ImageButton.ImageButton();
+			this.butCut = new ZENNODOR_ImageButton.ImageButton();
+			this.butUpdate = new ZENNODOR_ImageButton.ImageButton();
 			this.butAdd = new System.Windows.Forms.Button();
 			this.panTB = new System.Windows.Forms.Panel();
 			this.mainMenu1 = new System.Windows.Forms.MainMenu();
@@ -352,7 +352,7 @@ namespace CalcMeasures
 			this.butNewParam.NamespaceName = "ConvRes";
 			this.butNewParam.Size = new System.Drawing.Size(16, 16);
 			this.butNewParam.Type = -1;
-			this.butNewParam.CustomClick += new IFD_ImageButton.ImageButtonEventHandler(this.butNewParam_Click);
+			this.butNewParam.CustomClick += new ZENNODOR_ImageButton.ImageButtonEventHandler(this.butNewParam_Click);
 			// 
 			// butCut
 			// 
@@ -365,7 +365,7 @@ namespace CalcMeasures
 			this.butCut.NamespaceName = "ConvRes";
 			this.butCut.Size = new System.Drawing.Size(16, 16);
 			this.butCut.Type = -1;
-			this.butCut.CustomClick += new IFD_ImageButton.ImageButtonEventHandler(this.butDel_Click);
+			this.butCut.CustomClick += new ZENNODOR_ImageButton.ImageButtonEventHandler(this.butDel_Click);
 			// 
 			// butUpdate
 			// 
@@ -378,7 +378,7 @@ namespace CalcMeasures
 			this.butUpdate.NamespaceName = "ConvRes";
 			this.butUpdate.Size = new System.Drawing.Size(16, 16);
 			this.butUpdate.Type = -1;
-			this.butUpdate.CustomClick += new IFD_ImageButton.ImageButtonEventHandler(this.butUpdate_Click);
+			this.butUpdate.CustomClick += new ZENNODOR_ImageButton.ImageButtonEventHandler(this.butUpdate_Click);
 			// 
 			// butAdd
 			// 
@@ -425,7 +425,7 @@ namespace CalcMeasures
 		/*			Changing Topic			*/
 		private void cbCategory_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
-			if(nLoadedflag)
+			if(loadedFlag)
 			{
 				this.tbAbbreviation.BackColor = Color.White;
 				this.tbExistingParam.BackColor = Color.White;
@@ -452,7 +452,7 @@ namespace CalcMeasures
 		private void tbAndGridInit()
 		{
 			if(this.tbAbbreviation.Text != "")
-				upadteDB();
+				updateDB();
 
 			int tID = 0;
 			if(delCategory || editCategory)
@@ -518,7 +518,7 @@ namespace CalcMeasures
 		{
 			try
 			{
-				nLoadedflag = true;
+				loadedFlag = true;
 				if(delCategory || editCategory)
 				{
 					tbAndGridInit();
@@ -538,9 +538,9 @@ namespace CalcMeasures
 
         private void dataGrid1_GotFocus(object sender, EventArgs e)
         {
-            this.tbAbbreviation.BackColor = this.Focused;
-            this.tbCoef.BackColor = this.Focused;
-            this.tbExistingParam.BackColor = this.Focused;
+            this.tbAbbreviation.BackColor = this.BackColorFocused;
+            this.tbCoef.BackColor = this.BackColorFocused;
+            this.tbExistingParam.BackColor = this.BackColorFocused;
         }
 
 		private int currentInr()
@@ -569,7 +569,7 @@ namespace CalcMeasures
 		
 		private void butUpdate_Click(object sender, System.EventArgs e)
 		{
-			if(newCatToBeInseted)
+			if(newCatToBeInserted)
 				return;
 
             DataView dataView = dt.DefaultView;
@@ -664,7 +664,7 @@ namespace CalcMeasures
 				}
 				else
 				{
-					this.upadteDB();
+					this.updateDB();
 					if(this.dt.Rows.Count == 0)
 					{
 						insDelFlag = true;
@@ -705,7 +705,7 @@ namespace CalcMeasures
 			}
 			else
 			{
-				this.tbExistingParam.BackColor = Focused;
+				this.tbExistingParam.BackColor = BackColorFocused;
 				if(this.tbExistingParam.Text.Length > 20)
 				{
 					this.tbExistingParam.BackColor = Error;
@@ -714,7 +714,7 @@ namespace CalcMeasures
 				}
 				else
 				{
-					this.tbExistingParam.BackColor = Focused;
+					this.tbExistingParam.BackColor = BackColorFocused;
 					if(!IsNumber(this.tbCoef.Text))
 					{
 						MessageBox.Show(mBoxText5, mBoxWarning, MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1);
@@ -723,7 +723,7 @@ namespace CalcMeasures
 					}
 					else
 					{
-                        this.tbCoef.BackColor = Focused;
+                        this.tbCoef.BackColor = BackColorFocused;
 
 						if(this.tbAbbreviation.Text == "")
 						{
@@ -733,7 +733,7 @@ namespace CalcMeasures
 						}
 						else
 						{
-                            this.tbAbbreviation.BackColor = Focused;
+                            this.tbAbbreviation.BackColor = BackColorFocused;
 							if(this.tbAbbreviation.Text.Length > 15)
 							{
 								this.tbAbbreviation.BackColor = Error;
@@ -742,7 +742,7 @@ namespace CalcMeasures
 							}
 							else
 							{
-                                this.tbAbbreviation.BackColor = Focused;
+                                this.tbAbbreviation.BackColor = BackColorFocused;
 								return true;
 							}
 						}
@@ -857,7 +857,7 @@ namespace CalcMeasures
 					return true;
 				}
 
-                this.tbExistingParam.BackColor = Focused;
+                this.tbExistingParam.BackColor = BackColorFocused;
 
 				cmd = new SqlCeCommand("Select count(cmeasure_code) from measures_details where cmeasure_code = '"+ SqlText(str1) +"'", dbceconn);
 				res = int.Parse(cmd.ExecuteScalar().ToString());
@@ -867,7 +867,7 @@ namespace CalcMeasures
 					this.tbAbbreviation.BackColor = Error;
 					return true;
 				}
-                this.tbAbbreviation.BackColor = Focused;
+                this.tbAbbreviation.BackColor = BackColorFocused;
                 return false;
 				
 			}
@@ -937,13 +937,13 @@ namespace CalcMeasures
         private void dataGrid1_CurrentCellChanged(object sender, System.EventArgs e)
         {
 
-            upadteDB();
+            updateDB();
         }
         
         /*
            UPDATE record... pak if rowChanged --> vyprazdnit textBoxy
         */
-        private void upadteDB()
+        private void updateDB()
         {
             if(dt.Rows.Count > 0)
 
@@ -1104,7 +1104,7 @@ namespace CalcMeasures
 
 		private void AddNewCategory_Closing(object sender, System.ComponentModel.CancelEventArgs e)
 		{
-			this.upadteDB();
+			this.updateDB();
 		}
 
 		private bool isTopicExisting(String str)
@@ -1150,14 +1150,14 @@ namespace CalcMeasures
 					this.tbCategory.BackColor = Error;
 					return;
 				}
-				this.tbCategory.BackColor = Focused;
+				this.tbCategory.BackColor = BackColorFocused;
 				if(this.isTopicExisting(this.tbCategory.Text))
 				{
 					MessageBox.Show(mBoxText13, mBoxMessage, MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
 					this.tbCategory.BackColor = Error;
 					return;
 				}
-				this.tbCategory.BackColor = Focused;
+				this.tbCategory.BackColor = BackColorFocused;
 
 				SqlCeCommand cmd = new SqlCeCommand("select max(itopic_id) from measures_topics", dbceconn);
 				dbceconn.Open();
@@ -1171,8 +1171,8 @@ namespace CalcMeasures
 				this.tbAndGridInit();
 				this.butAdd.Text = butAdd_NewCat;
 
-				tbEnable();
-				this.newCatToBeInseted = false;
+				tbClearAndDisable();
+				this.newCatToBeInserted = false;
 
 			}
 			catch(Exception ex)
@@ -1186,7 +1186,7 @@ namespace CalcMeasures
 			}
 		}
 
-		private void tbEnable()
+		private void tbClearAndDisable()
 		{
 			this.tbCoef.Text = "";
 			this.tbExistingParam.Text = "";

@@ -135,7 +135,7 @@ namespace CalcMeasures
 				sCode = sInitCode;
 
 				// fuegt EventHandler hinzu, um auf Veränderung im textBox zu reagieren
-				txtBox.TextChanged += new EventHandler(textBox1_TextChanged);            
+				txtBox.TextChanged += new EventHandler(txtBox_TextChanged);            
 			}
 
 
@@ -217,7 +217,7 @@ namespace CalcMeasures
 				}
 			#endregion
 			#region priivat methods
-				private void textBox1_TextChanged(object sender, System.EventArgs e)
+				private void txtBox_TextChanged(object sender, System.EventArgs e)
 				{
                   int caret = txtBox.SelectionStart;
                   sTxtValue = txtBox.Text;

@@ -280,12 +280,12 @@ using CustomListView;
                   /// </summary>
                   /// <param name="arrDetails">Maßnamenarray</param>
                   /// <param name="sCode">der Maßname, von dem aus umgerechnet wird</param>
-                  /// <param name="topivNr">die Nummer des Themas</param>
+                  /// <param name="topicNr">die Nummer des Themas</param>
                   /// <param name="dcBaseValue">Basewert</param>
                   /// <param name="nDecimals">Anzahl von Stellen nach Komma</param>
                   /// <param name="addNulls">bestimmt ob die Nullen eingefügt werden</param>
                   public void ConvertValue(  Detail[] arrDetails, string sCode, 
-                                              int topivNr, double  dcBaseValue,
+                                              int topicNr, double  dcBaseValue,
                                               int nDecimals, bool addNulls) 
                   {
                      bool presTemperature = false;
@@ -297,7 +297,7 @@ using CustomListView;
                      dbcecommand.CommandText = "SELECT  ffactor, cmeasure_code, cmeasure_to, isSysRecord, tempFormula " +
                                                 " FROM measures_details " +
 													 #region statement
-														 " WHERE (cmeasure_code = '" + EscapeSql(sCode) + "') AND itopic = '" + topivNr.ToString() +
+														 " WHERE (cmeasure_code = '" + EscapeSql(sCode) + "') AND itopic = '" + topicNr.ToString() +
 														 "' ";
 													 #endregion
                      
@@ -353,7 +353,7 @@ using CustomListView;
 
                         dbcecommand.CommandText = "SELECT inr, cmeasure_code, cmeasure_to, ffactor, tempFormulaConv " +
                                                   " FROM measures_details " +
-                                                  " WHERE (cmeasure_to = N'" + EscapeSql(sCode) + "') AND itopic = '"+topivNr.ToString() +"'" +
+                                                  " WHERE (cmeasure_to = N'" + EscapeSql(sCode) + "') AND itopic = '"+topicNr.ToString() +"'" +
                                                   " AND iview = 1 ORDER BY inr";
 
                         this.dbcedatareader = dbcecommand.ExecuteReader();
@@ -422,25 +422,25 @@ using CustomListView;
                      try
                      {
                         string val = val1;
-                        int inddex  = 0;
+                        int pointIndex  = 0;
                         string str = "";
                         int kk = 0;
                         int pos1 = 1;
-                        string sGroup = "";
+                        string sSign = "";
                         if (val.IndexOf("E") != -1)
                            return val;
                         if (val[0].ToString() == "-")
                         {
-                           sGroup = "-";
+                           sSign = "-";
                            val = val.Substring(1);
                         }
-                        inddex = val.IndexOf(".");
+                        pointIndex = val.IndexOf(".");
                         kk = val.Length - 1;
-                        if (inddex != -1)
+                        if (pointIndex != -1)
                         {
-                           str = val.Substring(inddex);
-                           val = val.Substring(0, inddex);
-                           kk = inddex - 1;
+                           str = val.Substring(pointIndex);
+                           val = val.Substring(0, pointIndex);
+                           kk = pointIndex - 1;
                         }
 
                         for( ; kk > 0; kk--)
@@ -458,7 +458,7 @@ using CustomListView;
                         if (addNulls)
                         {
                            indx = 1;
-                           if (inddex == -1)
+                           if (pointIndex == -1)
                            {
                               str = ".";
 
@@ -479,7 +479,7 @@ using CustomListView;
                               }
                            }
                         }
-                        return sGroup + val + str;
+                        return sSign + val + str;
                      }
                      catch
                      {

@@ -70,7 +70,7 @@ namespace CalcMeasures
 			// 
 			this.lbLang.Location = new System.Drawing.Point(12, 72);
 			this.lbLang.Size = new System.Drawing.Size(212, 142);
-			this.lbLang.SelectedIndexChanged += new System.EventHandler(this.lbSkins_SelectedIndexChanged);
+			this.lbLang.SelectedIndexChanged += new System.EventHandler(this.lbLang_SelectedIndexChanged);
 			// 
 			// mainMenu1
 			// 
@@ -192,7 +192,7 @@ namespace CalcMeasures
 			}
 		}
 
-		private void lbSkins_SelectedIndexChanged(object sender, System.EventArgs e)
+		private void lbLang_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
 			txtSelectedLng.Text = lbLang.SelectedItem.ToString();
 		}

@@ -65,9 +65,9 @@ namespace CalcMeasures
         private bool addNulls = true;
 
         /// <summary>
-        /// Variable that holds the number of the currently visible details
+        /// Variable that holds the id of the topic whose details are shown
         /// </summary>
-        private int nCurrentDetailNr = 0;
+        private int nCurrentTopicNr = 0;
 
         private System.Windows.Forms.Button btnConvert;
         private int m_iIndexOfNotEmptyField;
@@ -79,7 +79,7 @@ namespace CalcMeasures
 
         private string m_sFieldCode = string.Empty;
         
-        private bool nLoadedflag = false;
+        private bool loadedFlag = false;
 
         private KBD kbd;
         private System.Windows.Forms.Panel pnlspin;
@@ -370,7 +370,7 @@ namespace CalcMeasures
             this.MinimizeBox = false;
             this.Text = "zennoDor Convert";
             this.Closing += new System.ComponentModel.CancelEventHandler(this.CalcMeasures_Closing);
-            this.Load += new System.EventHandler(this.Form1_Load);
+            this.Load += new System.EventHandler(this.CalcMeasures_Load);
         }
 
         /// <summary>
@@ -386,7 +386,7 @@ namespace CalcMeasures
         /// </summary>
         /// <param name="sender">Form to be loaded</param>
         /// <param name="e">Standart event args</param>
-        private void Form1_Load(object sender, EventArgs e)
+        private void CalcMeasures_Load(object sender, EventArgs e)
         {
             try
             {
@@ -395,7 +395,7 @@ namespace CalcMeasures
                 if (cbTopics.Items.Count >= 1)
                 {
                     cbTopics.SelectedIndex = -1;
-                    nLoadedflag = true;
+                    loadedFlag = true;
                     cbTopics.SelectedIndex = 0;
                 }
                 AutoRun();
@@ -440,7 +440,7 @@ namespace CalcMeasures
         /// <param name="iNum">The topic id</param>
         private void Topics_Selected(int iNum)
         {
-            if (nCurrentDetailNr != iNum)
+            if (nCurrentTopicNr != iNum)
             {
                 if (arrDetails != null)
                 {
@@ -452,7 +452,7 @@ namespace CalcMeasures
 
                 LoadDetails(iNum);
 
-                nCurrentDetailNr = iNum;
+                nCurrentTopicNr = iNum;
             }
         }
 
@@ -606,7 +606,7 @@ namespace CalcMeasures
         /// <param name="e">Standart event args</param>
         private void cbTopics_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (nLoadedflag)
+            if (loadedFlag)
             {
                 int iTopicId = (int)((DataRowView)cbTopics.Items[cbTopics.SelectedIndex])["itopic_id"];
                 if (DBCE.isMoreThanN(iTopicId))
@@ -661,7 +661,7 @@ namespace CalcMeasures
         /// <param name="e">Standart event args</param>
         private void btnSettings_Click(object sender, EventArgs e)
         {
-            Settings set = new Settings(nCurrentDetailNr);
+            Settings set = new Settings(nCurrentTopicNr);
             set.ShowDialog();
             set.Dispose();
             InitContextMenu();
@@ -680,7 +680,7 @@ namespace CalcMeasures
                 this.arrDetails = null;
             }
 
-            this.LoadDetails(nCurrentDetailNr);
+            this.LoadDetails(nCurrentTopicNr);
         }
         /// <summary>
         /// Reload measurments details based on the current selected topic (when a combobox selection takes place)
@@ -945,7 +945,7 @@ namespace CalcMeasures
                 frm.Dispose();
                 DBCE.FillTopicsComboBox(this.cbTopics);
                 this.cbTopics.SelectedIndex = curTopicSelectedIndex;
-                this.nLoadedflag = true;
+                this.loadedFlag = true;
             }
             catch (Exception ex)
             {
@@ -986,7 +986,7 @@ namespace CalcMeasures
                         RefreshFields(topicId);
                         
 
-                    this.nLoadedflag = true;
+                    this.loadedFlag = true;
                 }
                 else
                     MessageBox.Show(mBoxText3, mBoxWarning, MessageBoxButtons.OK, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1);
@@ -1013,7 +1013,7 @@ namespace CalcMeasures
                 frm.Dispose();
                 DBCE.FillTopicsComboBox(this.cbTopics);
                 RefreshFields();
-                this.nLoadedflag = true;
+                this.loadedFlag = true;
             }
             catch (Exception ex)
             {
