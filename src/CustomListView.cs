@@ -93,7 +93,7 @@ namespace CustomListView
 			/// <summary>
 			/// DataFilter according to which data need to be filtered in grid.
 			/// </summary>
-			[DescriptionAttribute("O	Filter on the data."),
+			[DescriptionAttribute("Filter on the data."),
 			 CategoryAttribute("Data"),
 			 DefaultValue("")]
 			public string strDataFilter

@@ -296,10 +296,8 @@ using CustomListView;
                      dbcecommand.Connection = dbceconn;
                      dbcecommand.CommandText = "SELECT  ffactor, cmeasure_code, cmeasure_to, isSysRecord, tempFormula " +
                                                 " FROM measures_details " +
-													 #region statement
 														 " WHERE (cmeasure_code = '" + EscapeSql(sCode) + "') AND itopic = '" + topicNr.ToString() +
 														 "' ";
-													 #endregion
                      
                      try
                      {
