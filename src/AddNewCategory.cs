@@ -427,9 +427,9 @@ namespace CalcMeasures
 		{
 			if(loadedFlag)
 			{
-				this.tbAbbreviation.BackColor = Color.White;
-				this.tbExistingParam.BackColor = Color.White;
-				this.tbCoef.BackColor = Color.White;
+				this.tbAbbreviation.BackColor = BackColorFocused;
+				this.tbExistingParam.BackColor = BackColorFocused;
+				this.tbCoef.BackColor = BackColorFocused;
 
 				insDelFlag = false;
 
