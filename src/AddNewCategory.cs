@@ -52,7 +52,7 @@ namespace CalcMeasures
 		int whichTopic;
 		string nextID = String.Empty;
 		Color Error = Color.Red;  // ERROR
-        Color BackColorFocused = Color.White;
+        Color BackColorNormal = Color.White;
 		int selectedInd;
 		bool loadedFlag = false;
 		bool insDelFlag = false;
@@ -427,9 +427,9 @@ namespace CalcMeasures
 		{
 			if(loadedFlag)
 			{
-				this.tbAbbreviation.BackColor = BackColorFocused;
-				this.tbExistingParam.BackColor = BackColorFocused;
-				this.tbCoef.BackColor = BackColorFocused;
+				this.tbAbbreviation.BackColor = BackColorNormal;
+				this.tbExistingParam.BackColor = BackColorNormal;
+				this.tbCoef.BackColor = BackColorNormal;
 
 				insDelFlag = false;
 
@@ -538,9 +538,9 @@ namespace CalcMeasures
 
         private void dataGrid1_GotFocus(object sender, EventArgs e)
         {
-            this.tbAbbreviation.BackColor = this.BackColorFocused;
-            this.tbCoef.BackColor = this.BackColorFocused;
-            this.tbExistingParam.BackColor = this.BackColorFocused;
+            this.tbAbbreviation.BackColor = this.BackColorNormal;
+            this.tbCoef.BackColor = this.BackColorNormal;
+            this.tbExistingParam.BackColor = this.BackColorNormal;
         }
 
 		private int currentInr()
@@ -705,7 +705,7 @@ namespace CalcMeasures
 			}
 			else
 			{
-				this.tbExistingParam.BackColor = BackColorFocused;
+				this.tbExistingParam.BackColor = BackColorNormal;
 				if(this.tbExistingParam.Text.Length > 20)
 				{
 					this.tbExistingParam.BackColor = Error;
@@ -714,7 +714,7 @@ namespace CalcMeasures
 				}
 				else
 				{
-					this.tbExistingParam.BackColor = BackColorFocused;
+					this.tbExistingParam.BackColor = BackColorNormal;
 					if(!IsNumber(this.tbCoef.Text))
 					{
 						MessageBox.Show(mBoxText5, mBoxWarning, MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1);
@@ -723,7 +723,7 @@ namespace CalcMeasures
 					}
 					else
 					{
-                        this.tbCoef.BackColor = BackColorFocused;
+                        this.tbCoef.BackColor = BackColorNormal;
 
 						if(this.tbAbbreviation.Text == "")
 						{
@@ -733,7 +733,7 @@ namespace CalcMeasures
 						}
 						else
 						{
-                            this.tbAbbreviation.BackColor = BackColorFocused;
+                            this.tbAbbreviation.BackColor = BackColorNormal;
 							if(this.tbAbbreviation.Text.Length > 15)
 							{
 								this.tbAbbreviation.BackColor = Error;
@@ -742,7 +742,7 @@ namespace CalcMeasures
 							}
 							else
 							{
-                                this.tbAbbreviation.BackColor = BackColorFocused;
+                                this.tbAbbreviation.BackColor = BackColorNormal;
 								return true;
 							}
 						}
@@ -857,7 +857,7 @@ namespace CalcMeasures
 					return true;
 				}
 
-                this.tbExistingParam.BackColor = BackColorFocused;
+                this.tbExistingParam.BackColor = BackColorNormal;
 
 				cmd = new SqlCeCommand("Select count(cmeasure_code) from measures_details where cmeasure_code = '"+ SqlText(str1) +"'", dbceconn);
 				res = int.Parse(cmd.ExecuteScalar().ToString());
@@ -867,7 +867,7 @@ namespace CalcMeasures
 					this.tbAbbreviation.BackColor = Error;
 					return true;
 				}
-                this.tbAbbreviation.BackColor = BackColorFocused;
+                this.tbAbbreviation.BackColor = BackColorNormal;
                 return false;
 				
 			}
@@ -1150,14 +1150,14 @@ namespace CalcMeasures
 					this.tbCategory.BackColor = Error;
 					return;
 				}
-				this.tbCategory.BackColor = BackColorFocused;
+				this.tbCategory.BackColor = BackColorNormal;
 				if(this.isTopicExisting(this.tbCategory.Text))
 				{
 					MessageBox.Show(mBoxText13, mBoxMessage, MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
 					this.tbCategory.BackColor = Error;
 					return;
 				}
-				this.tbCategory.BackColor = BackColorFocused;
+				this.tbCategory.BackColor = BackColorNormal;
 
 				SqlCeCommand cmd = new SqlCeCommand("select max(itopic_id) from measures_topics", dbceconn);
 				dbceconn.Open();
